@@ -1,0 +1,14 @@
+using Microsoft.AspNetCore.Mvc.RazorPages;
+
+namespace Portal.Pages
+{
+    public class PrivacyModel : PageModel
+    {
+        /// <summary>
+        /// Nothing to load; the page renders from its view alone.
+        /// </summary>
+        public void OnGet()
+        {
+        }
+    }
+}
