@@ -1,3 +1,4 @@
+using System.Text;
 using Microsoft.AspNetCore;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
@@ -12,6 +13,9 @@ namespace Portal
     {
         public static void Main(string[] args)
         {
+            // The About page's envelope declares windows-1252, which .NET only knows once the
+            // code-pages provider is registered.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             CreateWebHostBuilder(args).Build().Run();
         }
 

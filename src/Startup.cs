@@ -32,7 +32,7 @@ namespace Portal
 
             // Fixes MVC behaviour to the 2.1 defaults so framework upgrades do not silently change
             // it.
-            services.AddMvc().SetCompatibilityVersion(Microsoft.AspNetCore.Mvc.CompatibilityVersion.Version_2_1);
+            services.AddMvc(options => options.EnableEndpointRouting = false).SetCompatibilityVersion(Microsoft.AspNetCore.Mvc.CompatibilityVersion.Version_2_1);
             // Binds the "ConnectionString" section, so the value is read from the key
             // ConnectionString:DatabaseConnection.
             services.Configure<DatabaseSettings>(Configuration.GetSection("ConnectionString"));
