@@ -4,11 +4,19 @@ using System.Net;
 using System.Text;
 using System.Xml;
 using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.Extensions.Configuration;
 
 namespace Portal.Pages
 {
     public class AboutModel : PageModel
     {
+        private readonly IConfiguration _configuration;
+
+        public AboutModel(IConfiguration configuration)
+        {
+            _configuration = configuration;
+        }
+
         public string Message { get; set; }
 
         /// <summary>
@@ -48,7 +56,7 @@ namespace Portal.Pages
             soapEnvelopeXml.LoadXml(xmlString.ToString());
 
 
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create("https://gateway.monster.com:8443/bgwBroker");
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(_configuration["GatewayUrl"]);
             webRequest.Accept = "text/xml";
             webRequest.Method = "POST";
             using (Stream stream = webRequest.GetRequestStream())

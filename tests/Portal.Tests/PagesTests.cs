@@ -1,5 +1,9 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Stubs;
 using Xunit;
 
 namespace Portal.Tests
@@ -24,6 +28,34 @@ namespace Portal.Tests
             Assert.Contains("Privacy Policy", await client.GetStringAsync("/Privacy"));
             Assert.Contains("Your contact page.", await client.GetStringAsync("/Contact"));
             Assert.Contains("Request ID:", await client.GetStringAsync("/Error"));
+        }
+    
+        /// <summary>
+        /// Appsettings.json would outweigh UseSetting, so the address goes in as the last source.
+        /// </summary>
+        private WebApplicationFactory<Program> WithGateway(string url) =>
+            _factory.WithWebHostBuilder(b => b.ConfigureAppConfiguration(c =>
+                c.AddInMemoryCollection(new Dictionary<string, string> { ["GatewayUrl"] = url })));
+
+        [Fact]
+        public async Task AboutShowsTheCurrentResumeSearchLicencesFromTheGateway()
+        {
+            using var gateway = new GatewayStub();
+            var client = WithGateway(gateway.Url).CreateClient();
+            string page = await client.GetStringAsync("/About");
+            Assert.Contains("RS-1001", page);
+            Assert.DoesNotContain("RS-0907", page);
+            Assert.DoesNotContain("JP-2001", page);
+        }
+
+        [Fact]
+        public async Task AboutOnAnUnreachableGatewayEndsOnTheErrorPage()
+        {
+            var client = WithGateway("http://127.0.0.1:1/bgwBroker")
+                .WithWebHostBuilder(b => b.UseEnvironment("Production")).CreateClient();
+            var response = await client.GetAsync("/About");
+            Assert.Equal(500, (int)response.StatusCode);
+            Assert.Contains("Request ID:", await response.Content.ReadAsStringAsync());
         }
     }
 }
