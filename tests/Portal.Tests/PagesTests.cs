@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
-using Microsoft.Extensions.Configuration;
 using Stubs;
 using Xunit;
 
@@ -30,18 +28,11 @@ namespace Portal.Tests
             Assert.Contains("Request ID:", await client.GetStringAsync("/Error"));
         }
     
-        /// <summary>
-        /// Appsettings.json would outweigh UseSetting, so the address goes in as the last source.
-        /// </summary>
-        private WebApplicationFactory<Program> WithGateway(string url) =>
-            _factory.WithWebHostBuilder(b => b.ConfigureAppConfiguration(c =>
-                c.AddInMemoryCollection(new Dictionary<string, string> { ["GatewayUrl"] = url })));
-
         [Fact]
         public async Task AboutShowsTheCurrentResumeSearchLicencesFromTheGateway()
         {
             using var gateway = new GatewayStub();
-            var client = WithGateway(gateway.Url).CreateClient();
+            var client = _factory.With("GatewayUrl", gateway.Url).CreateClient();
             string page = await client.GetStringAsync("/About");
             Assert.Contains("RS-1001", page);
             Assert.DoesNotContain("RS-0907", page);
@@ -51,7 +42,7 @@ namespace Portal.Tests
         [Fact]
         public async Task AboutOnAnUnreachableGatewayEndsOnTheErrorPage()
         {
-            var client = WithGateway("http://127.0.0.1:1/bgwBroker")
+            var client = _factory.With("GatewayUrl", "http://127.0.0.1:1/bgwBroker")
                 .WithWebHostBuilder(b => b.UseEnvironment("Production")).CreateClient();
             var response = await client.GetAsync("/About");
             Assert.Equal(500, (int)response.StatusCode);
