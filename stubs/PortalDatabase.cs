@@ -29,9 +29,9 @@ namespace Stubs
     /// </summary>
     public sealed class PortalDatabase
     {
-        private static readonly SqlType INT = new SqlType(0x26, 4);
+        internal static readonly SqlType INT = new SqlType(0x26, 4);
         private static readonly SqlType BIT = new SqlType(0x68, 1);
-        private static readonly SqlType DATETIME = new SqlType(0x6F, 8);
+        internal static readonly SqlType DATETIME = new SqlType(0x6F, 8);
         private static readonly SqlType NVARCHAR = new SqlType(0xE7, 2 * Table.NVARCHAR_LENGTH);
 
         /// <summary>
@@ -66,11 +66,30 @@ namespace Stubs
             ("IsActive", BIT, false),
             ("IsBlocked", BIT, false),
             ("IsApproved", BIT, false),
-            ("Password", NVARCHAR, true),
-            ("CreatedBy", INT, false),
-            ("CreatedDate", DATETIME, false),
-            ("ModifiedBy", INT, false),
-            ("ModifiedDate", DATETIME, false));
+            ("Password", NVARCHAR, true));
+
+        private readonly Table _accessControl = new Table("AccessControl", "AccessId",
+            ("AccessId", INT, true),
+            ("ModuleName", NVARCHAR, true),
+            ("RolesId", INT, true),
+            ("ViewRights", NVARCHAR, false),
+            ("EditRights", NVARCHAR, false),
+            ("AddRights", NVARCHAR, false),
+            ("DeleteRights", NVARCHAR, false),
+            ("ActionClone", BIT, false),
+            ("ActionExport", BIT, false),
+            ("ActionArchive", BIT, false));
+
+        /// <summary>
+        /// No key: there is at most one configuration.
+        /// </summary>
+        private readonly Table _passwordConfiguration = new Table("PasswordConfiguration", null,
+            ("PasswordLength", INT, false),
+            ("FirstLetter", NVARCHAR, false),
+            ("PasswordContain", NVARCHAR, false),
+            ("MaxAttempt", INT, false),
+            ("PasswordAgeDays", INT, false),
+            ("ExpiryNotifyDays", INT, false));
 
         private readonly Dictionary<string, Procedure> _procedures;
 
@@ -78,19 +97,8 @@ namespace Stubs
         {
             _procedures = new Dictionary<string, Procedure>(StringComparer.OrdinalIgnoreCase)
             {
-                ["UsersInsert"] = new Procedure(Parameters("@UserId", _users, "@CreatedBy"), args =>
-                {
-                    args["@UserId"] = _users.Insert(args);
-                    return null;
-                }),
-                ["UsersUpdate"] = new Procedure(Parameters("@UserId", _users, "@ModifiedBy"), args =>
-                {
-                    if (_users.Update(_users.WithKey(args["@UserId"]), args) == 0)
-                    {
-                        args["@UserId"] = 0;
-                    }
-                    return null;
-                }),
+                ["UsersInsert"] = InsertInto(_users, "@UserId"),
+                ["UsersUpdate"] = UpdateOf(_users, "@UserId"),
                 ["UsersDelete"] = new Procedure(new[] { "@UserID" }, args =>
                 {
                     _users.Rows.RemoveAll(_users.WithKey(args["@UserID"]).Contains);
@@ -101,6 +109,25 @@ namespace Stubs
                     new[] { "@PageIndex", "@PageSize", "@SortField", "@Order", "@TotalRecords" },
                     UsersGetDisplayList,
                     new Dictionary<string, object> { ["@PageSize"] = 10 }),
+                ["AccessControlInsert"] = InsertInto(_accessControl, "@AccessId"),
+                ["AccessControlUpdate"] = UpdateOf(_accessControl, "@AccessId"),
+                ["AccessControlGetByID"] = new Procedure(new[] { "@acID" }, args => _accessControl.Select(_accessControl.WithKey(args["@acID"]))),
+                ["AccessControlGetList"] = new Procedure(new string[0], args => _accessControl.Select(_accessControl.Rows.OrderBy(r => r["AccessId"]))),
+                ["PasswordConfigurationInsert"] = new Procedure(Parameters("@OutResult", _passwordConfiguration, "@CreatedBy"), args =>
+                {
+                    args["@OutResult"] = _passwordConfiguration.Rows.Count == 0;
+                    if ((bool)args["@OutResult"])
+                    {
+                        _passwordConfiguration.Insert(args);
+                    }
+                    return null;
+                }),
+                ["PasswordConfigurationUpdate"] = new Procedure(Parameters("@OutResult", _passwordConfiguration, "@ModifiedBy"), args =>
+                {
+                    args["@OutResult"] = _passwordConfiguration.Update(_passwordConfiguration.Rows, args) > 0;
+                    return null;
+                }),
+                ["PasswordConfigurationGetDetails"] = new Procedure(new string[0], args => _passwordConfiguration.Select(_passwordConfiguration.Rows)),
             };
         }
 
@@ -163,6 +190,29 @@ namespace Stubs
         }
 
         /// <summary>
+        /// Insert: a row of the fields and the creator; its new identity comes back in the key.
+        /// </summary>
+        private static Procedure InsertInto(Table table, string key) =>
+            new Procedure(Parameters(key, table, "@CreatedBy"), args =>
+            {
+                args[key] = table.Insert(args);
+                return null;
+            });
+
+        /// <summary>
+        /// Update: the row with the key's id; the key comes back unchanged, or 0 when no row has it.
+        /// </summary>
+        private static Procedure UpdateOf(Table table, string key) =>
+            new Procedure(Parameters(key, table, "@ModifiedBy"), args =>
+            {
+                if (table.Update(table.WithKey(args[key]), args) == 0)
+                {
+                    args[key] = 0;
+                }
+                return null;
+            });
+
+        /// <summary>
         /// The parameters of an insert or update: the key, the table's fields, the creator or modifier.
         /// </summary>
         private static string[] Parameters(string key, Table table, string audit) =>
@@ -175,12 +225,19 @@ namespace Stubs
     }
 
     /// <summary>
-    /// An in-memory table: its columns, its rows by column name, and the identity of its key.
+    /// An in-memory table: its columns, then the audit columns that every table ends with; its rows
+    /// by column name; the identity of its key.
     /// </summary>
     internal sealed class Table
     {
         public const int NVARCHAR_LENGTH = 256;
-        private static readonly string[] AUDIT = { "CreatedBy", "CreatedDate", "ModifiedBy", "ModifiedDate" };
+        private static readonly (string Name, SqlType Type, bool NotNull)[] AUDIT =
+        {
+            ("CreatedBy", PortalDatabase.INT, false),
+            ("CreatedDate", PortalDatabase.DATETIME, false),
+            ("ModifiedBy", PortalDatabase.INT, false),
+            ("ModifiedDate", PortalDatabase.DATETIME, false),
+        };
 
         private readonly string _name;
         private readonly string _key;
@@ -190,7 +247,7 @@ namespace Stubs
         {
             _name = name;
             _key = key;
-            Columns = columns;
+            Columns = columns.Concat(AUDIT).ToArray();
         }
 
         public (string Name, SqlType Type, bool NotNull)[] Columns { get; }
@@ -201,7 +258,7 @@ namespace Stubs
         /// The columns that insert and update take from their parameters: all but the key and the
         /// audit columns.
         /// </summary>
-        public string[] Fields => Columns.Select(c => c.Name).Where(c => c != _key && !AUDIT.Contains(c)).ToArray();
+        public string[] Fields => Columns.Select(c => c.Name).Where(c => c != _key && AUDIT.All(a => a.Name != c)).ToArray();
 
         public IEnumerable<Dictionary<string, object>> WithKey(object key) =>
             Rows.Where(r => key != null && Convert.ToInt64(r[_key]) == Convert.ToInt64(key)).ToList();

@@ -210,3 +210,171 @@ BEGIN
     OFFSET (@PageIndex - 1) * @PageSize ROWS FETCH NEXT @PageSize ROWS ONLY;
 END
 GO
+
+CREATE TABLE dbo.AccessControl
+(
+    AccessId      int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    ModuleName    nvarchar(256) NOT NULL,
+    RolesId       int NOT NULL,
+    ViewRights    nvarchar(256) NULL,
+    EditRights    nvarchar(256) NULL,
+    AddRights     nvarchar(256) NULL,
+    DeleteRights  nvarchar(256) NULL,
+    ActionClone   bit NULL,
+    ActionExport  bit NULL,
+    ActionArchive bit NULL,
+    CreatedBy     int NULL,
+    CreatedDate   datetime NULL,
+    ModifiedBy    int NULL,
+    ModifiedDate  datetime NULL
+);
+GO
+
+CREATE PROCEDURE dbo.AccessControlInsert
+    @AccessId int OUTPUT,
+    @ModuleName nvarchar(256),
+    @RolesId int,
+    @ViewRights nvarchar(256),
+    @EditRights nvarchar(256),
+    @AddRights nvarchar(256),
+    @DeleteRights nvarchar(256),
+    @ActionClone bit,
+    @ActionExport bit,
+    @ActionArchive bit,
+    @CreatedBy int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO dbo.AccessControl (ModuleName, RolesId, ViewRights, EditRights, AddRights,
+            DeleteRights, ActionClone, ActionExport, ActionArchive, CreatedBy, CreatedDate)
+    VALUES (@ModuleName, @RolesId, @ViewRights, @EditRights, @AddRights,
+            @DeleteRights, @ActionClone, @ActionExport, @ActionArchive, @CreatedBy, GETDATE());
+    SET @AccessId = SCOPE_IDENTITY();
+END
+GO
+
+-- @AccessId is bigint here, as AccessControlDA sends it on update.
+CREATE PROCEDURE dbo.AccessControlUpdate
+    @AccessId bigint OUTPUT,
+    @ModuleName nvarchar(256),
+    @RolesId int,
+    @ViewRights nvarchar(256),
+    @EditRights nvarchar(256),
+    @AddRights nvarchar(256),
+    @DeleteRights nvarchar(256),
+    @ActionClone bit,
+    @ActionExport bit,
+    @ActionArchive bit,
+    @ModifiedBy int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    UPDATE dbo.AccessControl
+    SET ModuleName = @ModuleName,
+        RolesId = @RolesId,
+        ViewRights = @ViewRights,
+        EditRights = @EditRights,
+        AddRights = @AddRights,
+        DeleteRights = @DeleteRights,
+        ActionClone = @ActionClone,
+        ActionExport = @ActionExport,
+        ActionArchive = @ActionArchive,
+        ModifiedBy = @ModifiedBy,
+        ModifiedDate = GETDATE()
+    WHERE AccessId = @AccessId;
+    IF @@ROWCOUNT = 0
+        SET @AccessId = 0;
+END
+GO
+
+CREATE PROCEDURE dbo.AccessControlGetByID
+    @acID bigint
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT * FROM dbo.AccessControl WHERE AccessId = @acID;
+END
+GO
+
+CREATE PROCEDURE dbo.AccessControlGetList
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT * FROM dbo.AccessControl ORDER BY AccessId;
+END
+GO
+
+CREATE TABLE dbo.PasswordConfiguration
+(
+    PasswordLength   int NULL,
+    FirstLetter      nvarchar(256) NULL,
+    PasswordContain  nvarchar(256) NULL,
+    MaxAttempt       int NULL,
+    PasswordAgeDays  int NULL,
+    ExpiryNotifyDays int NULL,
+    CreatedBy        int NULL,
+    CreatedDate      datetime NULL,
+    ModifiedBy       int NULL,
+    ModifiedDate     datetime NULL
+);
+GO
+
+-- There is at most one configuration: @OutResult is 1 when this one is added, 0 when one exists.
+CREATE PROCEDURE dbo.PasswordConfigurationInsert
+    @OutResult bit OUTPUT,
+    @PasswordLength int,
+    @FirstLetter nvarchar(256),
+    @PasswordContain nvarchar(256),
+    @MaxAttempt int,
+    @PasswordAgeDays int,
+    @ExpiryNotifyDays int,
+    @CreatedBy int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF EXISTS (SELECT 1 FROM dbo.PasswordConfiguration)
+        SET @OutResult = 0;
+    ELSE
+    BEGIN
+        INSERT INTO dbo.PasswordConfiguration (PasswordLength, FirstLetter, PasswordContain,
+                MaxAttempt, PasswordAgeDays, ExpiryNotifyDays, CreatedBy, CreatedDate)
+        VALUES (@PasswordLength, @FirstLetter, @PasswordContain,
+                @MaxAttempt, @PasswordAgeDays, @ExpiryNotifyDays, @CreatedBy, GETDATE());
+        SET @OutResult = 1;
+    END
+END
+GO
+
+-- @OutResult is 1 when the configuration is changed, 0 when there is none.
+CREATE PROCEDURE dbo.PasswordConfigurationUpdate
+    @OutResult bit OUTPUT,
+    @PasswordLength int,
+    @FirstLetter nvarchar(256),
+    @PasswordContain nvarchar(256),
+    @MaxAttempt int,
+    @PasswordAgeDays int,
+    @ExpiryNotifyDays int,
+    @ModifiedBy int
+AS
+BEGIN
+    SET NOCOUNT ON;
+    UPDATE dbo.PasswordConfiguration
+    SET PasswordLength = @PasswordLength,
+        FirstLetter = @FirstLetter,
+        PasswordContain = @PasswordContain,
+        MaxAttempt = @MaxAttempt,
+        PasswordAgeDays = @PasswordAgeDays,
+        ExpiryNotifyDays = @ExpiryNotifyDays,
+        ModifiedBy = @ModifiedBy,
+        ModifiedDate = GETDATE();
+    SET @OutResult = CASE WHEN @@ROWCOUNT > 0 THEN 1 ELSE 0 END;
+END
+GO
+
+CREATE PROCEDURE dbo.PasswordConfigurationGetDetails
+AS
+BEGIN
+    SET NOCOUNT ON;
+    SELECT * FROM dbo.PasswordConfiguration;
+END
+GO
