@@ -30,9 +30,9 @@ namespace Stubs
     public sealed class PortalDatabase
     {
         internal static readonly SqlType INT = new SqlType(0x26, 4);
-        private static readonly SqlType BIT = new SqlType(0x68, 1);
+        internal static readonly SqlType BIT = new SqlType(0x68, 1);
         internal static readonly SqlType DATETIME = new SqlType(0x6F, 8);
-        private static readonly SqlType NVARCHAR = new SqlType(0xE7, 2 * Table.NVARCHAR_LENGTH);
+        internal static readonly SqlType NVARCHAR = new SqlType(0xE7, 2 * Table.NVARCHAR_LENGTH);
 
         /// <summary>
         /// NULL first, and strings without regard to case, as the database's collation orders them.
