@@ -248,6 +248,7 @@ namespace Stubs
             _name = name;
             _key = key;
             Columns = columns.Concat(AUDIT).ToArray();
+            Fields = columns.Select(c => c.Name).Where(c => c != key).ToArray();
         }
 
         public (string Name, SqlType Type, bool NotNull)[] Columns { get; }
@@ -258,7 +259,7 @@ namespace Stubs
         /// The columns that insert and update take from their parameters: all but the key and the
         /// audit columns.
         /// </summary>
-        public string[] Fields => Columns.Select(c => c.Name).Where(c => c != _key && AUDIT.All(a => a.Name != c)).ToArray();
+        public string[] Fields { get; }
 
         public IEnumerable<Dictionary<string, object>> WithKey(object key) =>
             Rows.Where(r => key != null && Convert.ToInt64(r[_key]) == Convert.ToInt64(key)).ToList();
@@ -319,7 +320,7 @@ namespace Stubs
                 {
                     null => null,
                     string text => text.Length > NVARCHAR_LENGTH ? text.Substring(0, NVARCHAR_LENGTH) : text,
-                    var other when column.Type.Code == 0x26 => Convert.ToInt32(other),
+                    var other when column.Type == PortalDatabase.INT => Convert.ToInt32(other),
                     var other => other,
                 };
                 if (value == null && column.NotNull)
