@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace Stubs
@@ -79,10 +80,15 @@ namespace Stubs
 
         /// <summary>
         /// Lists the licences that match the query's LicenseFilter (Current, Expired, else all) and
-        /// LicenseType (none: all), echoing the MessageId; anything else gets a SOAP fault.
+        /// LicenseType (none: all), echoing the MessageId; a body that is not text/xml gets 415, and
+        /// anything else, such as a Timestamp that is no xs:dateTime, a SOAP fault.
         /// </summary>
         private static (int Status, XDocument Reply) Answer(HttpListenerRequest request)
         {
+            if (request.ContentType?.StartsWith("text/xml", StringComparison.OrdinalIgnoreCase) != true)
+            {
+                return (415, Envelope(null, Fault("The envelope must come as text/xml.")));
+            }
             XDocument envelope;
             try
             {
@@ -91,6 +97,15 @@ namespace Stubs
             catch (Exception e)
             {
                 return (500, Envelope(null, Fault(e.Message)));
+            }
+            string timestamp = (string)envelope.Descendants().FirstOrDefault(e => e.Name.LocalName == "Timestamp");
+            try
+            {
+                XmlConvert.ToDateTime(timestamp ?? "", XmlDateTimeSerializationMode.RoundtripKind);
+            }
+            catch (FormatException)
+            {
+                return (500, Envelope(null, Fault($"The Timestamp '{timestamp}' is no xs:dateTime.")));
             }
             XElement query = envelope.Root?.Element(SOAP_NS + "Body")?.Elements()
                 .FirstOrDefault(e => e.Name.LocalName == "InventoriesQuery");

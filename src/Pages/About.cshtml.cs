@@ -32,9 +32,8 @@ namespace Portal.Pages
             xmlString.Append(@"<mh:MonsterHeader xmlns:mh=""http://schemas.monster.com/MonsterHeader"">");
             xmlString.Append(@"<mh:MessageData>");
             xmlString.Append(@"<mh:MessageId>1 1</mh:MessageId>");
-            // The timestamp text follows the server's current culture because DateTime is
-            // concatenated directly.
-            xmlString.Append(@"<mh:Timestamp>" + DateTime.UtcNow + @"</mh:Timestamp>");
+            // The timestamp is an xs:dateTime in UTC, whatever the server's culture.
+            xmlString.Append(@"<mh:Timestamp>" + XmlConvert.ToString(DateTime.UtcNow, XmlDateTimeSerializationMode.Utc) + @"</mh:Timestamp>");
             xmlString.Append(@"</mh:MessageData>");
             xmlString.Append(@"</mh:MonsterHeader>");
             xmlString.Append(@"<wsse:Security xmlns:wsse=""http://schemas.xmlsoap.org/ws/2002/04/secext"">");
@@ -58,6 +57,7 @@ namespace Portal.Pages
 
             HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(_configuration["GatewayUrl"]);
             webRequest.Accept = "text/xml";
+            webRequest.ContentType = "text/xml; charset=windows-1252";
             webRequest.Method = "POST";
             using (Stream stream = webRequest.GetRequestStream())
             {
