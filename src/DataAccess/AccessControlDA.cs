@@ -64,9 +64,9 @@ namespace Portal.DataAccess
             parameters.Add(CREATEDBY_PARAM, acObj.CreatedBy);
             // Each call opens and disposes its own connection, so the class keeps no open
             // connection between calls.
-            using (var connnection = new SqlConnection(_connection))
+            using (var connection = new SqlConnection(_connection))
             {
-                connnection.Execute("AccessControlInsert", parameters, commandType: CommandType.StoredProcedure);
+                connection.Execute("AccessControlInsert", parameters, commandType: CommandType.StoredProcedure);
             }
             // Output values are only available after Execute has completed.
             accessId = parameters.Get<int>(ACCESSID_PARAM);
@@ -97,9 +97,9 @@ namespace Portal.DataAccess
             // Only the modifier is sent; the modified date is left to the procedure.
             parameters.Add(MODIFIEDBY_PARAM, acObj.ModifiedBy);
 
-            using (var connnection = new SqlConnection(_connection))
+            using (var connection = new SqlConnection(_connection))
             {
-                connnection.Execute("AccessControlUpdate", parameters, commandType: CommandType.StoredProcedure);
+                connection.Execute("AccessControlUpdate", parameters, commandType: CommandType.StoredProcedure);
             }
             accessId = parameters.Get<long>(ACCESSID_PARAM);
             return accessId;

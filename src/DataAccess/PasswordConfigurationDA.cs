@@ -52,9 +52,9 @@ namespace Portal.DataAccess
             parameters.Add(EXPIRYNOTIFYDAYS_PARAM, pconfigObj.ExpiryNotifyDays);
             // Insert sends only the creator; created date is left to the procedure.
             parameters.Add(CREATEDBY_PARAM, pconfigObj.CreatedBy);
-            using (var connnection = new SqlConnection(_connection))
+            using (var connection = new SqlConnection(_connection))
             {
-                connnection.Execute("PasswordConfigurationInsert", parameters, commandType: CommandType.StoredProcedure);
+                connection.Execute("PasswordConfigurationInsert", parameters, commandType: CommandType.StoredProcedure);
             }
             // Read after the using block; output values stay on the parameter bag once Execute
             // returns.
@@ -82,9 +82,9 @@ namespace Portal.DataAccess
             // Update sends only the modifier, mirroring insert's use of the creator.
             parameters.Add(MODIFIEDBY_PARAM, pconfigObj.ModifiedBy);
 
-            using (var connnection = new SqlConnection(_connection))
+            using (var connection = new SqlConnection(_connection))
             {
-                connnection.Execute("PasswordConfigurationUpdate", parameters, commandType: CommandType.StoredProcedure);
+                connection.Execute("PasswordConfigurationUpdate", parameters, commandType: CommandType.StoredProcedure);
             }
             output = parameters.Get<bool>(OUTRESULT_PARAM);
             return output;
