@@ -18,20 +18,20 @@ namespace Portal.DataAccess
         /// <summary>
         /// These names must match the stored procedure parameters exactly, including the leading @.
         /// </summary>
-        private const string ACCESSID_PARAM = ("@AccessId");
-        private const string MODULENAME_PARAM = ("@ModuleName");
-        private const string ROLESID_PARAM = ("@RolesId");
-        private const string VIEWRIGHTS_PARAM = ("@ViewRights");
-        private const string EDITRIGHTS_PARAM = ("@EditRights");
-        private const string ADDRIGHTS_PARAM = ("@AddRights");
-        private const string DELETERIGHTS_PARAM = ("@DeleteRights");
-        private const string ACTIONCLONE_PARAM = ("@ActionClone");
-        private const string ACTIONEXPORT_PARAM = ("@ActionExport");
-        private const string ACTIONARCHIVE_PARAM = ("@ActionArchive");
-        private const string CREATEDBY_PARAM = ("@CreatedBy");
-        private const string CREATEDDATE_PARAM = ("@CreatedDate");
-        private const string MODIFIEDBY_PARAM = ("@ModifiedBy");
-        private const string MODIFIEDDATE_PARAM = ("@ModifiedDate");
+        private const string ACCESSID_PARAM = "@AccessId";
+        private const string MODULENAME_PARAM = "@ModuleName";
+        private const string ROLESID_PARAM = "@RolesId";
+        private const string VIEWRIGHTS_PARAM = "@ViewRights";
+        private const string EDITRIGHTS_PARAM = "@EditRights";
+        private const string ADDRIGHTS_PARAM = "@AddRights";
+        private const string DELETERIGHTS_PARAM = "@DeleteRights";
+        private const string ACTIONCLONE_PARAM = "@ActionClone";
+        private const string ACTIONEXPORT_PARAM = "@ActionExport";
+        private const string ACTIONARCHIVE_PARAM = "@ActionArchive";
+        private const string CREATEDBY_PARAM = "@CreatedBy";
+        private const string CREATEDDATE_PARAM = "@CreatedDate";
+        private const string MODIFIEDBY_PARAM = "@ModifiedBy";
+        private const string MODIFIEDDATE_PARAM = "@ModifiedDate";
 
         public AccessControlDA(string strConnection)
         {
@@ -116,7 +116,7 @@ namespace Portal.DataAccess
             {
                 // The anonymous member name becomes @acID, which the procedure must declare.
                 // Returns null when no row matches and throws if more than one does.
-                return (connection.Query<AccessControl>("AccessControlGetByID", new { acID = acID }, commandType: CommandType.StoredProcedure)).SingleOrDefault();
+                return connection.Query<AccessControl>("AccessControlGetByID", new { acID = acID }, commandType: CommandType.StoredProcedure).SingleOrDefault();
             }
         }
 

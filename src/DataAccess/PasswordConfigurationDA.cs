@@ -13,20 +13,20 @@ namespace Portal.DataAccess
     public class PasswordConfigurationDA
     {
         private string _connection;
-        private const string PASSWORDLENGTH_PARAM = ("@PasswordLength");
-        private const string FIRSTLETTER_PARAM = ("@FirstLetter");
-        private const string PASSWORDCONTAIN_PARAM = ("@PasswordContain");
-        private const string MAXATTEMPT_PARAM = ("@MaxAttempt");
-        private const string PASSWORDAGEDAYS_PARAM = ("@PasswordAgeDays");
-        private const string EXPIRYNOTIFYDAYS_PARAM = ("@ExpiryNotifyDays");
+        private const string PASSWORDLENGTH_PARAM = "@PasswordLength";
+        private const string FIRSTLETTER_PARAM = "@FirstLetter";
+        private const string PASSWORDCONTAIN_PARAM = "@PasswordContain";
+        private const string MAXATTEMPT_PARAM = "@MaxAttempt";
+        private const string PASSWORDAGEDAYS_PARAM = "@PasswordAgeDays";
+        private const string EXPIRYNOTIFYDAYS_PARAM = "@ExpiryNotifyDays";
         /// <summary>
         /// The procedure reports success through this Boolean output rather than a returned row.
         /// </summary>
-        private const string OUTRESULT_PARAM = ("@OutResult");
-        private const string CREATEDBY_PARAM = ("@CreatedBy");
-        private const string CREATEDDATE_PARAM = ("@CreatedDate");
-        private const string MODIFIEDBY_PARAM = ("@ModifiedBy");
-        private const string MODIFIEDDATE_PARAM = ("@ModifiedDate");
+        private const string OUTRESULT_PARAM = "@OutResult";
+        private const string CREATEDBY_PARAM = "@CreatedBy";
+        private const string CREATEDDATE_PARAM = "@CreatedDate";
+        private const string MODIFIEDBY_PARAM = "@ModifiedBy";
+        private const string MODIFIEDDATE_PARAM = "@ModifiedDate";
 
         public PasswordConfigurationDA(string strConnection)
         {
@@ -100,7 +100,7 @@ namespace Portal.DataAccess
             {
                 // Expects at most one settings row: null when none exists, an exception when there
                 // are several.
-                return (connection.Query<PasswordConfiguration>("PasswordConfigurationGetDetails", null, commandType: CommandType.StoredProcedure)).SingleOrDefault();
+                return connection.Query<PasswordConfiguration>("PasswordConfigurationGetDetails", null, commandType: CommandType.StoredProcedure).SingleOrDefault();
             }
         }
     }
