@@ -45,9 +45,6 @@ namespace Portal.DataAccess
         /// <returns>accessId</returns>
         public long AccessControlInsert(AccessControl acObj)
         {
-            // Stays 0 only if the read below is skipped; otherwise it holds the new key.
-            long accessId = 0;
-
             var parameters = new DynamicParameters();
             // The procedure fills this Int32 output with the new key; it is widened to long on
             // return.
@@ -69,8 +66,7 @@ namespace Portal.DataAccess
                 connection.Execute("AccessControlInsert", parameters, commandType: CommandType.StoredProcedure);
             }
             // Output values are only available after Execute has completed.
-            accessId = parameters.Get<int>(ACCESSID_PARAM);
-            return accessId;
+            return parameters.Get<int>(ACCESSID_PARAM);
         }
 
         /// <summary>
@@ -80,7 +76,6 @@ namespace Portal.DataAccess
         /// <returns>accessId</returns>
         public long AccessControlUpdate(AccessControl acObj)
         {
-            long accessId = 0;
             var parameters = new DynamicParameters();
             // Unlike insert, the key is sent in and read back as Int64, so the procedure's
             // parameter must accept a bigint value.
@@ -101,8 +96,7 @@ namespace Portal.DataAccess
             {
                 connection.Execute("AccessControlUpdate", parameters, commandType: CommandType.StoredProcedure);
             }
-            accessId = parameters.Get<long>(ACCESSID_PARAM);
-            return accessId;
+            return parameters.Get<long>(ACCESSID_PARAM);
         }
 
         /// <summary>

@@ -40,8 +40,6 @@ namespace Portal.DataAccess
         /// <returns>output</returns>
         public bool PasswordConfigurationInsert(PasswordConfiguration pconfigObj)
         {
-            // Overwritten by the procedure's output after Execute.
-            var output = false;
             var parameters = new DynamicParameters();
             parameters.Add(OUTRESULT_PARAM, null, DbType.Boolean, ParameterDirection.Output);
             parameters.Add(PASSWORDLENGTH_PARAM, pconfigObj.PasswordLength);
@@ -58,8 +56,7 @@ namespace Portal.DataAccess
             }
             // Read after the using block; output values stay on the parameter bag once Execute
             // returns.
-            output = parameters.Get<bool>(OUTRESULT_PARAM);
-            return output;
+            return parameters.Get<bool>(OUTRESULT_PARAM);
         }
 
         /// <summary>
@@ -69,7 +66,6 @@ namespace Portal.DataAccess
         /// <returns>output</returns>
         public bool PasswordConfigurationUpdate(PasswordConfiguration pconfigObj)
         {
-            var output = false;
             var parameters = new DynamicParameters();
 
             parameters.Add(OUTRESULT_PARAM, null, DbType.Boolean, ParameterDirection.Output);
@@ -86,8 +82,7 @@ namespace Portal.DataAccess
             {
                 connection.Execute("PasswordConfigurationUpdate", parameters, commandType: CommandType.StoredProcedure);
             }
-            output = parameters.Get<bool>(OUTRESULT_PARAM);
-            return output;
+            return parameters.Get<bool>(OUTRESULT_PARAM);
         }
 
         /// <summary>

@@ -62,7 +62,6 @@ namespace Portal.DataAccess
                 public int UsersInsert(Portal.Models.Users userObj)
 
                 {
-                    int outputId = 0;
                     var parameters = new DynamicParameters();
                     parameters.Add(USERID_PARAM, dbType: DbType.Int32, direction: ParameterDirection.Output);
                     parameters.Add(FIRSTNAME_PARAM, userObj.FirstName);
@@ -98,14 +97,12 @@ namespace Portal.DataAccess
                     // The output value is only filled in after Execute returns. Reading it as a
                     // non-nullable int requires the procedure to always assign @UserId; a NULL
                     // output makes Get<int> throw.
-                    outputId = parameters.Get<int>(USERID_PARAM);
-                    return outputId;
+                    return parameters.Get<int>(USERID_PARAM);
                 }
        
                 public int UsersUpdate(Portal.Models.Users userObj)
 
                 {
-                    int outputId = 0;
                     var parameters = new DynamicParameters();
                     // InputOutput sends the existing id and reads back whatever the procedure
                     // leaves in @UserId, so the return value can differ from userObj.UserId if the
@@ -140,8 +137,7 @@ namespace Portal.DataAccess
                     using (SqlConnection con = new SqlConnection(_connection))
                     con.Execute("UsersUpdate", parameters, commandType: CommandType.StoredProcedure);
                     // Same rule as insert: a NULL left in @UserId makes this read throw.
-                    outputId = parameters.Get<int>(USERID_PARAM);
-                    return outputId;
+                    return parameters.Get<int>(USERID_PARAM);
                 }
        
                 public bool UsersDelete(int UserID)
